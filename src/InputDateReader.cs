@@ -156,7 +156,7 @@ namespace MyOIL
                 log.Message = "BasePeriodStart parsing: OK";
 
                 basePeriodEnd = Int32.Parse(basePeriodEndStr);
-                log.Message = "BasePeriodStart parsing: OK";
+                log.Message = "BasePeriodEnd parsing: OK";
 
                 if (basePeriodEnd > length)
                 {
