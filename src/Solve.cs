@@ -299,9 +299,9 @@ namespace MyOIL
             sw.WriteLine("<br/>");
 
             // Weighted least squares for the intercept. The n1 training points have weight 1, the
-            // prior α1 has weight omega1, and the expert sum has weight omega2. Example: sums 70
-            // and 30, α1=16, ω1=ω2=1, n1=7 gives (70+16+30)/9.
-            ratingAlpha1 = (summOilRange + omega1*alpha1 + omega2*summExpertOil) / (n1 + omega1 + omega2);
+            // prior α1 has weight omega1, and each of the m expert points has weight omega2.
+            // Example: sums 70 and 30, α1=16, ω1=ω2=1, n1=7, m=2 gives (70+16+30)/10.
+            ratingAlpha1 = (summOilRange + omega1*alpha1 + omega2*summExpertOil) / (n1 + omega1 + omega2 * m);
 
             // Slope blended the same way. The prior term omega1·α2 is paired with omega1 in the
             // denominator. A zero denominator, such as with constant f and both weights at 0,

@@ -51,8 +51,8 @@ namespace MyOIL.Tests
             Assert.Equal(0, code);
 
             // f(Q) = Q. Training: mean f 5, Σoil 280, Σ(f−5)² 28, Σoil·(f−5) 280; α1 = 0 + 10·5.
-            // Experts: Σoil 190, mean f 10, Σ(f−10)² 2, Σoil·(f−10) 10; ω1 = ω2 = 1.
-            double alpha1 = 50, rating1 = (280 + alpha1 + 190) / (7 + 1 + 1.0);
+            // Experts (m = 2): Σoil 190, mean f 10, Σ(f−10)² 2, Σoil·(f−10) 10; ω1 = ω2 = 1.
+            double alpha1 = 50, rating1 = (280 + alpha1 + 190) / (7 + 1 + 1.0 * 2);
             double rating2 = (280 + 10 + 10) / (28 + 1 + 2.0);
             double[] liquid = { 9, 11 }, oil = { 90, 100 };
             string[] rows = Lines(dir, "forecastOil_and_error.out");
