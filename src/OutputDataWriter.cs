@@ -10,12 +10,14 @@ namespace MyOIL
         static public void WriteOutputData(Solve solve, MyLogger log)
 
         {
-            // Any failure is swallowed silently. Files written before the failure remain, later
-            // ones are skipped, and the open writer is not closed. The caller still logs success.
+            // On any failure the open writer is closed and the exception goes on to the caller,
+            // which logs it and exits with 2. Files written before the failure remain, later ones
+            // are skipped.
+            System.IO.StreamWriter sw = null;
             try 
             { 
                 string filename = "studyOilRange.out";
-                System.IO.StreamWriter sw = new System.IO.StreamWriter(filename);
+                sw = new System.IO.StreamWriter(filename);
                 
                 foreach (double d in solve.studyOilRange)
                 {
@@ -141,6 +143,9 @@ namespace MyOIL
             }
             catch
             {
+                if (sw != null)
+                    sw.Close();
+                throw;
             } 
 
         }

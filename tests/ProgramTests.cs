@@ -23,7 +23,10 @@ namespace MyOIL.Tests
         const string Parameters =
             "alpha1\n0\nalpha2\n10\nomega1\n1\nomega2\n1\nBasePeriodTime\n7\nBasePeriodStart\n8\nBasePeriodEnd\n9\n";
 
-        static (int Code, string Dir) Run(string input, params string[] args)
+        static (int Code, string Dir) Run(string input, params string[] args) => Run(input, start => { }, args);
+
+        // prepare sets up the start, such as its environment or working directory, before the run.
+        static (int Code, string Dir) Run(string input, Action<ProcessStartInfo> prepare, params string[] args)
         {
             string dir = Path.Combine(Path.GetTempPath(), "myoil-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -32,6 +35,7 @@ namespace MyOIL.Tests
             start.ArgumentList.Add(typeof(Solve).Assembly.Location);
             foreach (string arg in args)
                 start.ArgumentList.Add(arg);
+            prepare(start);
             using (Process process = Process.Start(start))
             {
                 process.WaitForExit();
@@ -117,12 +121,16 @@ namespace MyOIL.Tests
         }
 
         [Fact]
-        public void FewerThanSevenPeriodsExits2()
+        public void FailureWhileSolvingOrWritingExits2()
         {
             string six = "QNNR\n1 2 3 4 5 6\nQVNR\n2 3 4 5 6 7\nQENR\n1 2 3 4 5 6\nQFNR\n2 3 4 5 6 7\n";
-            var (code, dir) = Run(six + Parameters, "0", "input.txt");
-            Assert.Equal(2, code);
-            Assert.Contains("Error while solving or outputing data", Lines(dir, "log*.txt"));
+            // Fewer than seven periods, then a folder standing where the last data file goes.
+            foreach (var (code, dir) in new[] { Run(six + Parameters, "0", "input.txt"),
+                Run(Series + Parameters, start => Directory.CreateDirectory(Path.Combine(start.WorkingDirectory, "gnuplot3.out"))) })
+            {
+                Assert.Equal(2, code);
+                Assert.Contains("Error while solving or outputing data", Lines(dir, "log*.txt"));
+            }
         }
 
         [Fact]
