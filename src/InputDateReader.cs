@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 
 namespace MyOIL
 {
@@ -133,15 +134,15 @@ namespace MyOIL
                     throw new Exception("Length is not equal");
                 }
 
-                // Double.Parse uses the current culture, so the decimal separator depends on the
-                // machine.
-                alpha1 = Double.Parse(alpha1Str);
+                // Numbers are parsed in the invariant culture, so '.' is the decimal separator on
+                // every machine.
+                alpha1 = Double.Parse(alpha1Str, CultureInfo.InvariantCulture);
                 log.Message = "Alpha1 parsing: OK";
-                alpha2 = Double.Parse(alpha2Str);
+                alpha2 = Double.Parse(alpha2Str, CultureInfo.InvariantCulture);
                 log.Message = "Alpha2 parsing: OK";
-                omega1 = Double.Parse(omega1Str);
+                omega1 = Double.Parse(omega1Str, CultureInfo.InvariantCulture);
                 log.Message = "Omega1 parsing: OK";
-                omega2 = Double.Parse(omega2Str);
+                omega2 = Double.Parse(omega2Str, CultureInfo.InvariantCulture);
                 log.Message = "Omega2 parsing: OK";
                 basePeriodTime = Int32.Parse(basePeriodTimeStr);
                 log.Message = "BasePeriodTime parsing: OK";
@@ -192,10 +193,10 @@ namespace MyOIL
 
                 for (int i = 0; i < length; i++)
                 {
-                    qenr[i] = Double.Parse(qenrStr[i]);
-                    qfnr[i] = Double.Parse(qfnrStr[i]);
-                    qnnr[i] = Double.Parse(qnnrStr[i]);
-                    qvnr[i] = Double.Parse(qvnrStr[i]);
+                    qenr[i] = Double.Parse(qenrStr[i], CultureInfo.InvariantCulture);
+                    qfnr[i] = Double.Parse(qfnrStr[i], CultureInfo.InvariantCulture);
+                    qnnr[i] = Double.Parse(qnnrStr[i], CultureInfo.InvariantCulture);
+                    qvnr[i] = Double.Parse(qvnrStr[i], CultureInfo.InvariantCulture);
                 }
                 log.Message = "Arrays parsing: OK";
 

@@ -93,11 +93,17 @@ namespace MyOIL.Tests
         }
 
         [Fact]
-        public void EntriesReadInAnyOrderAndCase()
+        public void EntriesReadInAnyOrderCaseAndCulture()
         {
-            string shuffled = Parameters.Replace("BasePeriod", "basePERIOD") + Series.Replace("QNNR", "Qnnr");
-            Assert.Equal(Lines(Run(Series + Parameters, "3", "input.txt").Dir, "forecastOil_and_error.out"),
-                Lines(Run(shuffled, "3", "input.txt").Dir, "forecastOil_and_error.out"));
+            string parameters = Parameters.Replace("omega1\n1\n", "omega1\n0.5\n");
+            string shuffled = parameters.Replace("BasePeriod", "basePERIOD") + Series.Replace("QNNR", "Qnnr");
+            string[] expected = Lines(Run(Series + parameters, "3", "input.txt").Dir, "forecastOil_and_error.out");
+            Assert.Equal(expected, Lines(Run(shuffled, "3", "input.txt").Dir, "forecastOil_and_error.out"));
+
+            // A comma-decimal culture reads the same file alike; only the output takes its comma.
+            var (code, dir) = Run(Series + parameters, start => start.Environment["LC_ALL"] = "de_DE.UTF-8", "3", "input.txt");
+            Assert.Equal(0, code);
+            Assert.Equal(expected, Lines(dir, "forecastOil_and_error.out").Select(row => row.Replace(',', '.')));
         }
 
         [Fact]
