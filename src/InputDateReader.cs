@@ -44,7 +44,7 @@ namespace MyOIL
                 string basePeriodStartStr = "";
                 string basePeriodEndStr = "";
 
-                StreamReader sr = new StreamReader(filename);
+                using StreamReader sr = new StreamReader(filename);
 
                 // Exactly 11 name lines are read. An unknown name is skipped without consuming its
                 // value line, which shifts the pairing. A short file gives a null ReadLine and a
@@ -56,29 +56,28 @@ namespace MyOIL
                     {
                         string line = sr.ReadLine();
 
-                        // Split on single spaces: a double space or trailing space gives an empty
-                        // field, and Double.Parse then fails on it.
-                        qnnrStr = line.Split(' ');
+                        // Split on spaces, skipping the empty fields of double or trailing spaces.
+                        qnnrStr = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         log.Message = "QNNR exists in file.";
                     }
                     else if (varName.ToLower() == "qvnr")
                     {
                         string line = sr.ReadLine();
-                        qvnrStr = line.Split(' ');
+                        qvnrStr = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         log.Message = "QVNR exists in file.";
 
                     }
                     else if (varName.ToLower() == "qenr")
                     {
                         string line = sr.ReadLine();
-                        qenrStr = line.Split(' ');
+                        qenrStr = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         log.Message = "QENR exists in file.";
 
                     }
                     else if (varName.ToLower() == "qfnr")
                     {
                         string line = sr.ReadLine();
-                        qfnrStr = line.Split(' ');
+                        qfnrStr = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         log.Message = "QFNR exists in file.";
 
                     }

@@ -86,11 +86,18 @@ namespace MyOIL
             this.m = m;
 
             // Always overwrites report.htm in the working directory. If doSolve throws, the writer
-            // is never closed and the report stays partial.
+            // is still closed and the report keeps what was written before the failure.
             sw = new StreamWriter("report.htm");
             sw.WriteLine("<html><body>");
             
-            doSolve(model);
+            try
+            {
+                doSolve(model);
+            }
+            finally
+            {
+                sw.Close();
+            }
         }
 
 
