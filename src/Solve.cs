@@ -82,9 +82,6 @@ namespace MyOIL
             errorForecast = new List<double>();
             realValues = new List<double>();
 
-            this.n = n;
-            this.m = m;
-
             // Always overwrites report.htm in the working directory. If doSolve throws, the writer
             // is still closed and the report keeps what was written before the failure.
             sw = new StreamWriter("report.htm");
